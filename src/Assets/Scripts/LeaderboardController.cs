@@ -70,7 +70,7 @@ public class LeaderboardController : MonoBehaviour
 			{
 				AudioSource.PlayClipAtPoint(m_gameOverSoundAudioClip, new Vector3(0, 0, Camera.main.transform.position.z));
 			}
-			last_score = System.Convert.ToInt32(PreviewLabs.PlayerPrefs.GetString("CurrentScore"));
+			last_score = (int)PreviewLabs.PlayerPrefs.GetFloat("CurrentScore", 0);
 			
 			if (last_score > 0)
 			{
