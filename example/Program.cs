@@ -40,6 +40,7 @@ public static class Program
 				}
 				Mouse(go.transform.position, true, false);
 				Mouse(go.transform.position, false, true);
+				Engine.Frame();
 				break;
 			case "down":
 				Mouse(Point(words), true, false);
