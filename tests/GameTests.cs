@@ -231,6 +231,7 @@ public class GameTests
 		Assert.Contains("Utilities.Share: Playing Action game", Do("click ShareButton"));
 		Assert.Contains("Utilities.GotoRating", Do("click RateButton"));
 		Assert.Contains("TGCustomAds.ShowInterstitial", Do("click ReplayButton"));
+		Assert.Equal("GamePlay", Application.loadedLevelName);
 		Assert.Equal("", Shown("GameOverScreen") + Shown("HelpScreen"));
 		EndGame();
 		Do("key Escape");
