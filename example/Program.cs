@@ -66,7 +66,8 @@ public static class Program
 				Engine.Frame();
 				break;
 			case "wait":
-				for (float waited = 0; waited < float.Parse(words[1], CultureInfo.InvariantCulture) - Engine.m_step / 2; waited += Engine.m_step)
+				int frames = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) / Engine.m_step);
+				for (int i = 0; i < frames; i++)
 					Engine.Frame();
 				break;
 			case "show":

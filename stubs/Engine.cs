@@ -72,9 +72,11 @@ namespace UnityEngine
 			{
 				if (!timer.m_owner)
 					m_timers.Remove(timer);
-				else if (timer.m_time <= Time.time + m_step / 2 && timer.m_routine != null)
+				else if (!Due(timer.m_time))
+					continue;
+				else if (timer.m_routine != null)
 					Step(timer);
-				else if (timer.m_time <= Time.time + m_step / 2)
+				else
 				{
 					Call(timer.m_owner, timer.m_method);
 					timer.m_time += timer.m_repeat;
@@ -88,7 +90,7 @@ namespace UnityEngine
 			
 			foreach (KeyValuePair<GameObject, float> destroy in m_destroys.ToArray())
 			{
-				if (destroy.Value <= Time.time + m_step / 2)
+				if (Due(destroy.Value))
 				{
 					m_destroys.Remove(destroy);
 					DestroyNow(destroy.Key);
@@ -105,6 +107,17 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in m_objects.ToArray())
 				go.SendMessage("OnApplicationQuit");
+		}
+		
+		// Whether a time falls in this frame or before it
+		private static bool Due(float time)
+		{
+			return time <= Time.time + m_step / 2;
+		}
+		
+		internal static MethodInfo Method(object target, string methodName)
+		{
+			return target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		}
 		
 		internal static void Step(Timer timer)
@@ -228,7 +241,7 @@ namespace UnityEngine
 		
 		private static void Call(MonoBehaviour behaviour, string methodName)
 		{
-			MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			MethodInfo method = Method(behaviour, methodName);
 			if (behaviour && behaviour.m_bStarted && method != null)
 				method.Invoke(behaviour, null);
 		}

@@ -79,8 +79,7 @@ namespace UnityEngine
 		{
 			foreach (Component component in m_components.ToArray())
 			{
-				System.Reflection.MethodInfo method = component.GetType().GetMethod(methodName,
-					System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				System.Reflection.MethodInfo method = Engine.Method(component, methodName);
 				if (component is MonoBehaviour && method != null)
 					method.Invoke(component, method.GetParameters().Length == 0 ? null : args);
 			}
@@ -143,8 +142,7 @@ namespace UnityEngine
 		public void StartCoroutine(string methodName)
 		{
 			Engine.Timer timer = new Engine.Timer { m_owner = this };
-			timer.m_routine = (System.Collections.IEnumerator)GetType().GetMethod(methodName,
-				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
+			timer.m_routine = (System.Collections.IEnumerator)Engine.Method(this, methodName).Invoke(this, null);
 			Engine.m_timers.Add(timer);
 			Engine.Step(timer);
 		}
