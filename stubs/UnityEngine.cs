@@ -134,6 +134,7 @@ namespace UnityEngine
 		internal bool	m_bStarted;
 		
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0); }
+		public bool IsInvoking(string methodName) { return Engine.m_timers.Exists(t => t.m_owner == this && t.m_method == methodName); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			Engine.m_timers.Add(new Engine.Timer { m_owner = this, m_method = methodName, m_time = Time.time + time, m_repeat = repeatRate });

@@ -75,7 +75,8 @@ public class GameController : MonoBehaviour, LevelInfo
 			Invoke("StartGame", 2f);
 		}
 		
-		this.audio.Play();
+		if (SoundManager.IsSoundEnabled())
+			this.audio.Play();
 	}
 	
 	void StartGame()
@@ -146,7 +147,7 @@ public class GameController : MonoBehaviour, LevelInfo
 		opponent.transform.localScale = new Vector3(0, 0, 0);
 		m_opponents.Add(opponent);
 		
-		if (false == m_bGameOver)
+		if (false == m_bGameOver && SoundManager.IsSoundEnabled())
 			AudioSource.PlayClipAtPoint(m_createNewAudioClip, new Vector3(0, 0, Camera.main.transform.position.z));
 		
 		float scale = 0;
@@ -165,8 +166,11 @@ public class GameController : MonoBehaviour, LevelInfo
 		
 		if (bDirty == false)
 		{
-			AudioSource.PlayClipAtPoint(m_playerHitOpponentAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
-			AudioSource.PlayClipAtPoint(m_playerScoresAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
+			if (SoundManager.IsSoundEnabled())
+			{
+				AudioSource.PlayClipAtPoint(m_playerHitOpponentAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
+				AudioSource.PlayClipAtPoint(m_playerScoresAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
+			}
 			
 			GameObject particle = (GameObject)Instantiate(m_greenParticlePrefab, go.transform.position, m_greenParticlePrefab.transform.rotation);
 			Destroy(particle, 0.5f);
@@ -181,7 +185,8 @@ public class GameController : MonoBehaviour, LevelInfo
 			if (go.transform.localScale.x <= 0.3f)
 				return;
 			
-			AudioSource.PlayClipAtPoint(m_playerDestroyAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
+			if (SoundManager.IsSoundEnabled())
+				AudioSource.PlayClipAtPoint(m_playerDestroyAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
 			
 			GameObject particle = (GameObject)Instantiate(m_greenParticlePrefab, go.transform.position, m_greenParticlePrefab.transform.rotation);
 			Destroy(particle, 0.5f);
@@ -196,7 +201,8 @@ public class GameController : MonoBehaviour, LevelInfo
 	
 	void ShowGameOver()
 	{
-		AudioSource.PlayClipAtPoint(m_gameOverAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
+		if (SoundManager.IsSoundEnabled())
+			AudioSource.PlayClipAtPoint(m_gameOverAudioClip, new Vector3(0f, 0f, Camera.main.transform.position.z));
 		
 		PreviewLabs.PlayerPrefs.SetFloat("CurrentScore", m_score);
 		if (m_score > m_oldHighScore)
@@ -296,7 +302,7 @@ public class GameController : MonoBehaviour, LevelInfo
 	void TouchDownAt(Vector3 position)
 	{
 		Vector3 touchPosition = Camera.main.ScreenToWorldPoint(position);
-		RaycastHit2D hitInfo = Physics2D.Raycast(touchPosition, -Vector2.up);
+		RaycastHit2D hitInfo = Physics2D.Raycast(touchPosition, Vector2.zero);
 		
 		if (hitInfo.collider != null)
 		{
@@ -408,7 +414,7 @@ public class GameController : MonoBehaviour, LevelInfo
 	public void ContinueFromPausedState()
 	{
 		m_bPause = false;
-		if (false == m_bGameStarted)
+		if (false == m_bGameStarted && false == IsInvoking("StartGame"))
 			Invoke("StartGame", 1f);
 	}
 	

@@ -16,7 +16,7 @@ public class Opponent : MonoBehaviour
 	{
 		m_bDirty = false;
 		GetComponent<SpriteRenderer>().sprite = m_greenSprite;
-		if (!GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>().m_bGameOver)
+		if (!GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>().m_bGameOver && SoundManager.IsSoundEnabled())
 		{
 			AudioSource.PlayClipAtPoint(m_yawnAudioClip, new Vector3(0, 0, Camera.main.transform.position.z));
 		}

@@ -32,7 +32,7 @@ public class TGFancyLabel : MonoBehaviour
 		
 		Reset();
 		
-		for (int i=0; number > 0 && i<m_renderers.Length; i++, number /= 10)
+		for (int i=0; (number > 0 || i == 0) && i<m_renderers.Length; i++, number /= 10)
 		{
 			int remainder = number % 10;
 			
