@@ -75,8 +75,7 @@ public class GameController : MonoBehaviour, LevelInfo
 			Invoke("StartGame", 2f);
 		}
 		
-		if (SoundManager.IsSoundEnabled())
-			this.audio.Play();
+		WorkOnBackgroundSounds();
 	}
 	
 	void StartGame()
