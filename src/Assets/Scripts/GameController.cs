@@ -378,7 +378,7 @@ public class GameController : MonoBehaviour, LevelInfo
 		GameObject[] buttonObjects = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttonObjects.Length; ++i)
 		{
-			ButtonState buttonState = (ButtonState)buttonObjects[i].GetComponent<ButtonState>();
+			ButtonState buttonState = buttonObjects[i].GetComponent<ButtonState>();
 			if (null != buttonState)
 			{
 				buttonState.TouchUp();
@@ -393,7 +393,7 @@ public class GameController : MonoBehaviour, LevelInfo
 		GameObject[] buttonObjects = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttonObjects.Length; ++i)
 		{
-			ButtonState buttonState = (ButtonState)buttonObjects[i].GetComponent<ButtonState>();
+			ButtonState buttonState = buttonObjects[i].GetComponent<ButtonState>();
 			if (null != buttonState)
 			{
 				buttonState.TouchUp();

@@ -148,7 +148,7 @@ public class GameOverController : MonoBehaviour
 		GameObject[] buttonObjects = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttonObjects.Length; ++i)
 		{
-			ButtonState buttonState = (ButtonState)buttonObjects[i].GetComponent<ButtonState>();
+			ButtonState buttonState = buttonObjects[i].GetComponent<ButtonState>();
 			if (null != buttonState)
 			{
 				buttonState.TouchUp();
@@ -161,7 +161,7 @@ public class GameOverController : MonoBehaviour
 		GameObject[] buttonObjects = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttonObjects.Length; ++i)
 		{
-			ButtonState buttonState = (ButtonState)buttonObjects[i].GetComponent<ButtonState>();
+			ButtonState buttonState = buttonObjects[i].GetComponent<ButtonState>();
 			if (null != buttonState)
 			{
 				buttonState.TouchUp();

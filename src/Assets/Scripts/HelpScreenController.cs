@@ -113,7 +113,7 @@ public class HelpScreenController : MonoBehaviour
 		GameObject[] buttonObjects = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttonObjects.Length; ++i)
 		{
-			ButtonState buttonState = (ButtonState)buttonObjects[i].GetComponent<ButtonState>();
+			ButtonState buttonState = buttonObjects[i].GetComponent<ButtonState>();
 			if (null != buttonState)
 			{
 				buttonState.TouchUp();
@@ -126,7 +126,7 @@ public class HelpScreenController : MonoBehaviour
 		GameObject[] buttonObjects = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttonObjects.Length; ++i)
 		{
-			ButtonState buttonState = (ButtonState)buttonObjects[i].GetComponent<ButtonState>();
+			ButtonState buttonState = buttonObjects[i].GetComponent<ButtonState>();
 			if (null != buttonState)
 			{
 				buttonState.TouchUp();

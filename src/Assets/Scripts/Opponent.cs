@@ -25,8 +25,8 @@ public class Opponent : MonoBehaviour
 	void OnCollisionEnter2D(Collision2D coll)
 	{
 		Vector2 velocity = rigidbody2D.velocity;
-		velocity.x = Mathf.Clamp(velocity.x * (10000.0f), -3, 3);
-		velocity.y = Mathf.Clamp(velocity.y * (10000.0f), -3, 3);
+		velocity.x = Mathf.Clamp(velocity.x * 10000.0f, -3, 3);
+		velocity.y = Mathf.Clamp(velocity.y * 10000.0f, -3, 3);
 		rigidbody2D.velocity = velocity;
 		
 		rigidbody2D.AddTorque(0.2f);

@@ -25,7 +25,7 @@ public class PauseScreenController : MonoBehaviour
 		{
 			GameObject game_controller_obj = GameObject.FindGameObjectWithTag("GameController");
 			
-			if ((bool)game_controller_obj)
+			if (game_controller_obj)
 			{
 				game_controller_obj.GetComponent<GameController>().ContinueFromPausedState();
 			}
@@ -115,7 +115,7 @@ public class PauseScreenController : MonoBehaviour
 					{
 						GameObject game_controller_obj = GameObject.FindGameObjectWithTag("GameController");
 						
-						if ((bool)game_controller_obj)
+						if (game_controller_obj)
 						{
 							game_controller_obj.GetComponent<GameController>().ContinueFromPausedState();
 						}
@@ -141,7 +141,7 @@ public class PauseScreenController : MonoBehaviour
 						}
 						
 						GameObject game_controller_obj = GameObject.FindGameObjectWithTag("GameController");
-						if ((bool)game_controller_obj)
+						if (game_controller_obj)
 						{
 							game_controller_obj.GetComponent<GameController>().WorkOnBackgroundSounds();
 						}

@@ -15,8 +15,8 @@ public class Player : MonoBehaviour
 		if (coll.gameObject.tag == "PlayerOpponent")
 		{
 			Vector2 velocity = coll.gameObject.rigidbody2D.velocity;
-			velocity.x = Mathf.Clamp(velocity.x * (10000.0f), -3, 3);
-			velocity.y = Mathf.Clamp(velocity.y * (10000.0f), -3, 3);
+			velocity.x = Mathf.Clamp(velocity.x * 10000.0f, -3, 3);
+			velocity.y = Mathf.Clamp(velocity.y * 10000.0f, -3, 3);
 			coll.gameObject.rigidbody2D.velocity = velocity;
 			
 			coll.gameObject.rigidbody2D.AddTorque(0.3f);
