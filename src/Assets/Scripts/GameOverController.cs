@@ -86,10 +86,10 @@ public class GameOverController : MonoBehaviour
 	
 	void TouchDownAt(Vector3 position)
 	{
-		Ray touchPosition = Camera.main.ScreenPointToRay(position);
+		Ray ray = Camera.main.ScreenPointToRay(position);
 
 		RaycastHit hitInfo;
-		if (Physics.Raycast(touchPosition, out hitInfo, 1000.0f))
+		if (Physics.Raycast(ray, out hitInfo, 1000.0f))
 		{
 			if (hitInfo.transform.tag == "Button")
 			{
@@ -104,9 +104,9 @@ public class GameOverController : MonoBehaviour
 	
 	void TouchUpAt(Vector3 position)
 	{
-		Ray touchPosition = Camera.main.ScreenPointToRay(position);
+		Ray ray = Camera.main.ScreenPointToRay(position);
 		RaycastHit hitInfo;
-		if (Physics.Raycast(touchPosition, out hitInfo, 1000.0f))
+		if (Physics.Raycast(ray, out hitInfo, 1000.0f))
 		{
 			if (hitInfo.transform.tag == "Button")
 			{
