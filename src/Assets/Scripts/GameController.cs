@@ -57,7 +57,7 @@ public class GameController : MonoBehaviour, LevelInfo
 			m_opponents.Add(opponent);
 		}
 		
-		m_player = (GameObject)GameObject.Instantiate(m_playerPrefab, new Vector2(0, 0), m_playerPrefab.transform.rotation);
+		m_player = (GameObject)GameObject.Instantiate(m_playerPrefab, Vector2.zero, m_playerPrefab.transform.rotation);
 		m_player.rigidbody2D.isKinematic = false;
 		
 		m_oldHighScore = PreviewLabs.PlayerPrefs.GetFloat("HighScore", 0);
@@ -143,7 +143,7 @@ public class GameController : MonoBehaviour, LevelInfo
 		opponent.rigidbody2D.velocity = new Vector2((xRand == 1) ? -1 : 1, (yRand == 3) ? -1 : 1);
 		opponent.GetComponent<Opponent>().SetTimeOut(10);
 		
-		opponent.transform.localScale = new Vector3(0, 0, 0);
+		opponent.transform.localScale = Vector3.zero;
 		m_opponents.Add(opponent);
 		
 		if (false == m_bGameOver && SoundManager.IsSoundEnabled())

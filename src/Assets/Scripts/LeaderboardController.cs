@@ -46,7 +46,7 @@ public class LeaderboardController : MonoBehaviour
 			m_globalScoreButton.SetActive(false);
 		}
 		
-		m_currentRowColor = new Color(1, 1, 1, 1);
+		m_currentRowColor = Color.white;
 		
 		for (int i=0; i<m_names.Length; i++)
 		{
