@@ -140,9 +140,7 @@ public class LeaderboardController : MonoBehaviour
 		{
 			m_bPause = true;
 			EnableScoreLines(false);
-			{
-				Instantiate(m_ratingScreenPrefab, m_ratingScreenPrefab.transform.position, m_ratingScreenPrefab.transform.rotation);
-			}
+			Instantiate(m_ratingScreenPrefab, m_ratingScreenPrefab.transform.position, m_ratingScreenPrefab.transform.rotation);
 			
 			return;
 		}
@@ -341,16 +339,14 @@ public class LeaderboardController : MonoBehaviour
 			}
 		}
 
+		GameObject[] buttons_array = GameObject.FindGameObjectsWithTag("Button");
+		
+		for (int i=0; i<buttons_array.Length; i++)
 		{
-			GameObject[] buttons_array = GameObject.FindGameObjectsWithTag("Button");
-			
-			for (int i=0; i<buttons_array.Length; i++)
+			ButtonState button_state = buttons_array[i].GetComponent<ButtonState>();
+			if (button_state != null)
 			{
-				ButtonState button_state = buttons_array[i].GetComponent<ButtonState>();
-				if (button_state != null)
-				{
-					button_state.TouchUp();
-				}
+				button_state.TouchUp();
 			}
 		}
 	}

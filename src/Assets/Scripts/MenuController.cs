@@ -64,9 +64,7 @@ public class MenuController : MonoBehaviour
 		{
 			m_bPause = true;
 			
-			{
-				Instantiate(m_ratingScreenPrefab, m_ratingScreenPrefab.transform.position, m_ratingScreenPrefab.transform.rotation);
-			}
+			Instantiate(m_ratingScreenPrefab, m_ratingScreenPrefab.transform.position, m_ratingScreenPrefab.transform.rotation);
 			
 			return;
 		}
@@ -161,10 +159,8 @@ public class MenuController : MonoBehaviour
 					}
 					else if (hit.transform.name == "PlayButton")
 					{
-						{
-							Instantiate(m_loadingScreenPrefab, m_loadingScreenPrefab.transform.position, m_loadingScreenPrefab.transform.rotation);
-							Invoke("LaunchGamePlay", 0.2f);
-						}
+						Instantiate(m_loadingScreenPrefab, m_loadingScreenPrefab.transform.position, m_loadingScreenPrefab.transform.rotation);
+						Invoke("LaunchGamePlay", 0.2f);
 					}
 					else if (hit.transform.name == "MoreFreeAppsButton")
 					{
@@ -186,16 +182,14 @@ public class MenuController : MonoBehaviour
 			}
 		}
 
+		GameObject[] buttons_array = GameObject.FindGameObjectsWithTag("Button");
+		
+		for (int i=0; i<buttons_array.Length; i++)
 		{
-			GameObject[] buttons_array = GameObject.FindGameObjectsWithTag("Button");
-			
-			for (int i=0; i<buttons_array.Length; i++)
+			ButtonState button_state = buttons_array[i].GetComponent<ButtonState>();
+			if (button_state != null)
 			{
-				ButtonState button_state = buttons_array[i].GetComponent<ButtonState>();
-				if (button_state != null)
-				{
-					button_state.TouchUp();
-				}
+				button_state.TouchUp();
 			}
 		}
 	}

@@ -150,16 +150,14 @@ public class PauseScreenController : MonoBehaviour
 			}
 		}
 
+		GameObject[] buttons_array = GameObject.FindGameObjectsWithTag("Button");
+		
+		for (int i=0; i<buttons_array.Length; i++)
 		{
-			GameObject[] buttons_array = GameObject.FindGameObjectsWithTag("Button");
-			
-			for (int i=0; i<buttons_array.Length; i++)
+			ButtonState button_state = buttons_array[i].GetComponent<ButtonState>();
+			if (button_state != null)
 			{
-				ButtonState button_state = buttons_array[i].GetComponent<ButtonState>();
-				if (button_state != null)
-				{
-					button_state.TouchUp();
-				}
+				button_state.TouchUp();
 			}
 		}
 	}
