@@ -86,7 +86,7 @@ public class LeaderboardController : MonoBehaviour
 					}
 				}
 				
-				PreviewLabs.PlayerPrefs.SetString("CurrentScore", "" + 0);
+				PreviewLabs.PlayerPrefs.SetString("CurrentScore", "0");
 				SaveScoresIntoPrefs();
 			}
 		}
